@@ -1,0 +1,7 @@
+namespace Ixtavik.Client.Core.Enums;
+
+public enum AccountType
+{
+    Main,
+    Sub
+}

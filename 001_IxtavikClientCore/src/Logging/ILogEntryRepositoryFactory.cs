@@ -1,0 +1,13 @@
+namespace Ixtavik.Client.Core.Logging;
+
+/// <summary>
+/// 日志仓储工厂接口
+/// </summary>
+public interface ILogEntryRepositoryFactory
+{
+    /// <summary>
+    /// 获取或创建当前店铺的日志仓储实例
+    /// </summary>
+    /// <returns>店铺日志仓储实例</returns>
+    Task<ShopLogEntryRepository> GetOrCreateAsync();
+}
