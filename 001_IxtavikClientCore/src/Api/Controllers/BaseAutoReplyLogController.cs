@@ -1,7 +1,7 @@
 using Ixtavik.Client.Core.Contracts.Models;
 using Ixtavik.Client.Core.Entitys;
 using Ixtavik.Client.Core.Repositorys;
-using Ixtavik.SQLite.Extension;
+using Ixtavik.SQLite.Extensions;
 using Microsoft.AspNetCore.Mvc;
 
 namespace Ixtavik.Client.Core.Api.Controllers;

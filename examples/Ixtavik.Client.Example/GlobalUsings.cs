@@ -1,0 +1,6 @@
+global using ILogger = IxtavikClientBase.Interfaces.ILogger;
+global using XhsAutoReplyItem = Ixtavik.Client.Core.Entitys.AutoReplyItem<Ixtavik.Client.Example.XhsShopDbContextLocator>;
+global using XhsAutoReplyLog = Ixtavik.Client.Core.Entitys.AutoReplyLog<Ixtavik.Client.Example.XhsShopDbContextLocator>;
+global using XhsOrderImMsgEntity = Ixtavik.Client.Core.Entitys.OrderImMsg<Ixtavik.Client.Example.XhsShopDbContextLocator>;
+global using XhsUserInfo = Ixtavik.Client.Core.Entitys.UserInfo<Ixtavik.Client.Example.XhsClientDbContextLocator>;
+global using XhsShopConfig = Ixtavik.Client.Core.Entitys.ShopConfig<Ixtavik.Client.Example.XhsShopDbContextLocator>;
