@@ -31,13 +31,7 @@ namespace Ixtavik.SQLite
         {
             get
             {
-                if (!_tableCreated)
-                {
-                    SQLiteConnectionWithLock connection = _connection.GetConnection();
-                    using (connection.Lock())
-                        connection.CreateTable(typeof(T));
-                    _tableCreated = true;
-                }
+                EnsureTable();
                 return _connection;
             }
         }
@@ -48,6 +42,7 @@ namespace Ixtavik.SQLite
         /// <summary>初始化：建表、建索引、补充缺少的默认数据</summary>
         public async Task InitializeAsync()
         {
+            EnsureTable();
             await CreateIndexAsync();
             foreach (T item in await DefaultDataAsync())
                 await ConnectionAsync.InsertAsync(item, "OR IGNORE");
@@ -78,5 +73,14 @@ namespace Ixtavik.SQLite
         public Task<int> InsertOrReplaceAsync(T entity) => ConnectionAsync.InsertOrReplaceAsync(entity);
 
         public Task<int> DeleteAsync(object primaryKey) => ConnectionAsync.DeleteAsync<T>(primaryKey);
+
+        private void EnsureTable()
+        {
+            if (_tableCreated) return;
+            SQLiteConnectionWithLock connection = _connection.GetConnection();
+            using (connection.Lock())
+                connection.CreateTable(typeof(T));
+            _tableCreated = true;
+        }
     }
 }
