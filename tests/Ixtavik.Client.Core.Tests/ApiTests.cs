@@ -7,6 +7,7 @@ using Ixtavik.Client.Example;
 using Ixtavik.WebSocket.Models.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SQLite;
 
 namespace Ixtavik.Client.Core.Tests;
 
@@ -131,6 +132,13 @@ public class ApiTests(HostFixture fixture)
         var saved = (await fixture.GetAsync("/api/AutoReplyConfig/Get"))["data"]!;
         Assert.Equal(1025UL, (ulong)saved["reissuriMessageTypeOption"]!);
         Assert.Equal(1025UL, (ulong)JObject.Parse((await store.GetValueAsync("AutoReplyConfig"))!)["ReissuriMessageTypeOption"]!);
+
+        using (var blocker = new SQLiteConnection(Path.Combine(fixture.PathProvider.GetRepositoryPath(), "Ixtavik.db")))
+        {
+            blocker.Execute("BEGIN EXCLUSIVE");
+            var failed = await fixture.PostAsync("/api/AutoReplyConfig/Save", new { });
+            Assert.Equal("SAVE_ERROR", (string)failed["errorCode"]!);
+        }
     }
 
     [Fact]

@@ -30,6 +30,16 @@ public class BridgeTests
         Assert.Null(await bridge.EvaluateAsync<string>("document.title"));
         Assert.Equal(0, await bridge.EvaluateAsync<int>("1 + 1"));
         Assert.Equal("1 + 1", browser.Scripts.Last());
+
+        Assert.Equal(2.0, await new TestBridge(new NumberBrowser()).EvaluateAsync<double>("1 + 1"));
+    }
+
+    /// <summary>脚本求值答复整数的浏览器（JavaScript 的整数结果以 int 装箱返回）</summary>
+    private class NumberBrowser : IWebBrowser
+    {
+        public IJavascriptObjectRepository JavascriptObjectRepository => throw new NotSupportedException();
+        public Task<JavascriptResponse> EvaluateScriptAsync(string script) => Task.FromResult(new JavascriptResponse { Success = true, Result = 2 });
+        public void ExecuteScriptAsync(string script) { }
     }
 
     /// <summary>平台桥接对象：窗口操作与本测试无关，令牌取自认证处理器</summary>

@@ -4,6 +4,7 @@ using Ixtavik.Client.Core.Contracts.Interfaces;
 using Ixtavik.Client.Core.Security;
 using Ixtavik.Client.Core.Services;
 using Ixtavik.Client.Core.Utilities;
+using Ixtavik.Client.Example;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 
@@ -23,6 +24,8 @@ public class HostTests(HostFixture fixture)
         Assert.InRange(host.ApiPort, 5000, 5099);
         Assert.Contains(InstanceManager.GetRunningInstances(), i => i.ProcessId == pid && i.ApiPort == host.ApiPort);
         Assert.IsType<UserService>(host.Services.GetRequiredService<IUserService>());
+        using (var scope = host.Services.CreateScope())
+            Assert.NotSame(scope.ServiceProvider.GetRequiredService<Lazy<XhsUserInfoRepository>>().Value, scope.ServiceProvider.GetRequiredService<Lazy<XhsUserInfoRepository>>().Value);
         string diLog = Path.Combine(AppContext.BaseDirectory, $"di-log-{DateTime.Today:yyyyMMdd}.log");
         Assert.Contains(typeof(UserService).FullName!, File.ReadAllText(diLog));
 

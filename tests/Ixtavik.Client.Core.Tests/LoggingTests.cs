@@ -15,6 +15,8 @@ public class LoggingTests
         var (context, _) = await TestShop.NewAsync();
         var contextProvider = new LogContextProvider(new Lazy<IShopContext>(() => context));
         var repositoryFactory = new LogEntryRepositoryFactory(contextProvider);
+        var repositories = await Task.WhenAll(Enumerable.Range(0, 4).Select(_ => repositoryFactory.GetOrCreateAsync()));
+        Assert.All(repositories, r => Assert.Same(repositories[0], r));
         var console = new ConsoleLogTarget();
         using var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(10));
         await using var stream = console.SubscribeAsync(cancel.Token).GetAsyncEnumerator();

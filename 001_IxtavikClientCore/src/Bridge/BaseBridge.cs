@@ -63,7 +63,7 @@ namespace Ixtavik.Client.Core.Bridge
                 // Runs in the browser's main frame and awaits the JavaScript result.
                 var result = await _browser.EvaluateScriptAsync(script);
                 if (result.Success && result.Result != null)
-                    return (T)result.Result;
+                    return result.Result is T value ? value : (T)Convert.ChangeType(result.Result, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
                 return default;
             }
             catch (Exception ex)

@@ -104,7 +104,7 @@ public static class ServiceCollectionExtensions
         var logs = new List<ServiceRegistrationLog>();
 
         // 注册 Lazy<T> 工厂（延迟加载代理依赖）
-        services.AddSingleton(typeof(Lazy<>), typeof(LazyFactory<>));
+        services.AddTransient(typeof(Lazy<>), typeof(LazyFactory<>));
 
         // Order matters: a class implementing more than one marker is registered once per marker,
         // and the last descriptor (Singleton over Scoped over Transient) wins for a single

@@ -49,10 +49,10 @@ namespace Ixtavik.Client.Core.Sse {
 
             await OnSubscribedAsync(id);
 
-            // The heartbeat task is not awaited; it stops only when the token is cancelled, so
-            // without a cancellable token it keeps ticking after the subscriber leaves, its writes
-            // failing on the completed channel.
-            _ = RunHeartbeatAsync(channel.Writer, cancellationToken);
+            // The heartbeat task is not awaited; it stops when the token is cancelled or the
+            // subscriber leaves.
+            using var heartbeatCancellation = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+            _ = RunHeartbeatAsync(channel.Writer, heartbeatCancellation.Token);
 
             try {
                 yield return new SseConnectedMessage();
@@ -70,6 +70,7 @@ namespace Ixtavik.Client.Core.Sse {
                 // still holds this channel fail quietly through TryWrite instead of queuing into a
                 // channel no one reads.
                 channel.Writer.TryComplete();
+                heartbeatCancellation.Cancel();
                 await OnUnsubscribedAsync(id);
             }
         }

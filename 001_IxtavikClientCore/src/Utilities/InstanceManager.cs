@@ -38,8 +38,8 @@ public class InstanceManager
     {
         try
         {
-            // A load error yields an empty list, and the save that follows then overwrites the
-            // file with only this instance.
+            // A file that cannot be parsed yields an empty list, and the save that follows then
+            // overwrites it with only this instance; a read error is thrown and nothing is saved.
             var instances = LoadInstances();
 
             // 清理已退出的实例
@@ -137,7 +137,7 @@ public class InstanceManager
                 return JsonConvert.DeserializeObject<List<InstanceInfo>>(json) ?? [];
             }
         }
-        catch (Exception ex)
+        catch (Exception ex) when (ex is not IOException)
         {
             Console.WriteLine("[InstanceManager] \u26a0\ufe0f Failed to load instances: " + ex.Message);
         }
@@ -164,7 +164,7 @@ public class InstanceManager
         {
             // Throws for an unknown PID, which counts as not running. A PID reused by another
             // process still counts as running.
-            var process = Process.GetProcessById(pid);
+            using var process = Process.GetProcessById(pid);
             return !process.HasExited;
         }
         catch

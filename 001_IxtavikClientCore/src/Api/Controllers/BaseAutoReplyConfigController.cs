@@ -77,11 +77,10 @@ namespace Ixtavik.Client.Core.Api.Controllers
             }
             catch (Exception ex)
             {
-                var _ = ex.Message;
+                return ApiResponse.Fail("保存失败：" + ex.Message, "SAVE_ERROR");
             }
 
-            // Runs after the save attempt, and the response reports success regardless of its
-            // outcome.
+            // Runs only after a successful save.
             await OnAfterSaveAsync(config);
             return ApiResponse.Ok("保存配置成功");
         }

@@ -59,8 +59,8 @@ public abstract class BaseAutoShipConfigController<TAutoShipConfig, TShopDbConte
             errorMsg = e.Message;
         }
 
-        // 如果需要热更新配置到服务，可以在这里调用
-        await OnAfterSaveAsync(config);
+        // 如果需要热更新配置到服务，可以在这里调用（仅在保存成功后）
+        if (errorMsg is null) await OnAfterSaveAsync(config);
 
         return errorMsg is null ? ApiResponse.Ok("保存配置成功") : ApiResponse.Fail("保存失败：" + errorMsg, "SAVE_ERROR");
     }

@@ -28,10 +28,9 @@ namespace Ixtavik.Client.Core.Logging.Targets
 
             try
             {
-                // The repository is resolved per write from the current shop context, not from the
-                // message LogPath, so a message queued before a shop switch lands in the new
-                // shop's database.
-                ShopLogEntryRepository repository = await _repositoryFactory.GetOrCreateAsync();
+                // The repository is resolved per write from the message LogPath, so a message
+                // queued before a shop switch lands in the shop it was logged for.
+                ShopLogEntryRepository repository = await _repositoryFactory.GetOrCreateAsync(logMessage.LogPath);
                 await repository.InsertLogAsync(logMessage);
             }
             catch
