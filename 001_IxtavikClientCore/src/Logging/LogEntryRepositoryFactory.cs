@@ -28,7 +28,8 @@ namespace Ixtavik.Client.Core.Logging
         /// <returns>当前店铺对应的日志数据仓储</returns>
         public async Task<ShopLogEntryRepository> GetOrCreateAsync(string? logPath = null)
         {
-            // The path is read on every call because the current shop can change between calls.
+            // Without a given path, the current shop's path is read on every call because the shop
+            // can change between calls.
             logPath ??= _contextProvider.LogPath;
 
             await _lock.WaitAsync();
