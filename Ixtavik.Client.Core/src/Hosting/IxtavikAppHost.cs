@@ -160,10 +160,10 @@ namespace Ixtavik.Client.Core.Hosting
                             {
                                 var feature = ctx.Features.Get<IExceptionHandlerFeature>();
                                 var ex = feature?.Error;
-                                var is_null_ref = ex is NullReferenceException;
-                                ctx.Response.StatusCode = is_null_ref ? 403 : 500;
+                                var isNullRef = ex is NullReferenceException;
+                                ctx.Response.StatusCode = isNullRef ? StatusCodes.Status403Forbidden : StatusCodes.Status500InternalServerError;
                                 ctx.Response.ContentType = "application/json";
-                                var msg = is_null_ref ? "请先登录账号" : (ex?.Message ?? "未知错误");
+                                var msg = isNullRef ? "请先登录账号" : (ex?.Message ?? "未知错误");
                                 var body = System.Text.Json.JsonSerializer.Serialize(new
                                 {
                                     isSuccess = false,
