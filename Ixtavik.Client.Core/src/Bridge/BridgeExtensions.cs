@@ -28,7 +28,7 @@ namespace Ixtavik.Client.Core.Bridge
             };
             // The page reaches the bridge under this exact global name; renaming it breaks the
             // front end.
-            browser.JavascriptObjectRepository.Register("__AppBridge__", bridge, bindingOptions);
+            browser.JavascriptObjectRepository.Register(BridgeConstants.AppBridge, bridge, bindingOptions);
         }
     }
 }

@@ -116,7 +116,7 @@ namespace Ixtavik.Client.Core.CommandLine
 
             // false is never written, so parsing the output leaves the default false.
             if (IsBootStartup)
-                sb.Append("--IsBootStartup=true ");
+                sb.Append($"{PARAM_IS_BOOT_STARTUP}true ");
 
             return sb.ToString().TrimEnd();
         }
