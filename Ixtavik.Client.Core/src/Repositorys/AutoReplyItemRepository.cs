@@ -57,10 +57,8 @@ public abstract class AutoReplyItemRepository<TAutoReplyItem, TShopDbContextLoca
 
         // Sorting comes before paging so each page holds the newest rules first; CreateTime is the
         // only sort key.
-        var pagedList = await entities
+        return await entities
             .OrderByDescending(x => x.CreateTime)
             .ToPagedListAsync(query.Page, query.PageSize);
-
-        return pagedList;
     }
 }

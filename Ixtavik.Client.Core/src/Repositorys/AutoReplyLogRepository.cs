@@ -35,38 +35,37 @@ public abstract class AutoReplyLogRepository<TAutoReplyLog, TShopDbContextLocato
     /// 分页查询（异步优化）
     /// </summary>
     public virtual async Task<PagedList<TAutoReplyLog>> GetPagedListAsync(AutoReplyLogQuery query) {
-        AutoReplyLogQuery queryParams = query;
         var queryBuilder = Entities;
 
         // 添加过滤条件
-        if (!string.IsNullOrWhiteSpace(queryParams.BuyerNick)) {
+        if (!string.IsNullOrWhiteSpace(query.BuyerNick)) {
             // Filters combine with AND. BuyerNick is null-checked because a row may have none, and
             // both text filters match a substring, not the whole value.
-            queryBuilder = queryBuilder.Where(x => x.BuyerNick != null && x.BuyerNick.Contains(queryParams.BuyerNick));
+            queryBuilder = queryBuilder.Where(x => x.BuyerNick != null && x.BuyerNick.Contains(query.BuyerNick));
         }
 
-        if (!string.IsNullOrWhiteSpace(queryParams.MsgContent)) {
-            queryBuilder = queryBuilder.Where(x => x.MsgContent.Contains(queryParams.MsgContent));
+        if (!string.IsNullOrWhiteSpace(query.MsgContent)) {
+            queryBuilder = queryBuilder.Where(x => x.MsgContent.Contains(query.MsgContent));
         }
 
-        if (queryParams.StartTime.HasValue) {
-            queryBuilder = queryBuilder.Where(x => x.CreateTime >= queryParams.StartTime.Value);
+        if (query.StartTime.HasValue) {
+            queryBuilder = queryBuilder.Where(x => x.CreateTime >= query.StartTime.Value);
         }
 
         // Both time bounds are inclusive, so a row created exactly at EndTime is still returned.
-        if (queryParams.EndTime.HasValue) {
-            queryBuilder = queryBuilder.Where(x => x.CreateTime <= queryParams.EndTime.Value);
+        if (query.EndTime.HasValue) {
+            queryBuilder = queryBuilder.Where(x => x.CreateTime <= query.EndTime.Value);
         }
 
-        if (!string.IsNullOrWhiteSpace(queryParams.SessionId)) {
-            queryBuilder = queryBuilder.Where(x => x.SessionId == queryParams.SessionId);
+        if (!string.IsNullOrWhiteSpace(query.SessionId)) {
+            queryBuilder = queryBuilder.Where(x => x.SessionId == query.SessionId);
         }
 
         // 按创建时间倒序排序
         var orderedQuery = queryBuilder.OrderByDescending(x => x.CreateTime);
 
         // 分页查询并返回
-        return await orderedQuery.ToPagedListAsync(queryParams.Page, queryParams.PageSize);
+        return await orderedQuery.ToPagedListAsync(query.Page, query.PageSize);
     }
 
     /// <summary>
@@ -112,9 +111,9 @@ public abstract class AutoReplyLogRepository<TAutoReplyLog, TShopDbContextLocato
     /// </summary>
     public virtual Task<List<TAutoReplyLog>> GetFailedRetryableLogsAsync(int batchSize, int maxRetryCount)
         => Entities
-            .Where(m => ((int)m.SendStatus == (int)SendStatus.Failed
-                         && m.RetryCount < maxRetryCount
-                         && m.IsSuccess != true))
+            .Where(m => m.SendStatus == SendStatus.Failed
+                        && m.RetryCount < maxRetryCount
+                        && m.IsSuccess != true)
             .OrderBy(m => m.CreateTime)
             .Take(batchSize)
             .ToListAsync();

@@ -208,8 +208,7 @@ namespace Ixtavik.Client.Core.Repositorys
             // Removes every config row for this database in one statement and returns how many
             // were deleted.
             const string Sql = $"DELETE FROM {TableName}";
-            var result = await ConnectionAsync.ExecuteAsync(Sql);
-            return result;
+            return await ConnectionAsync.ExecuteAsync(Sql);
         }
         #endregion
 

@@ -32,11 +32,10 @@ namespace Ixtavik.Client.Core.Repositorys
         /// <returns></returns>
         public async Task<TUserInfo> GetByPlatformIdAsync(string platformShopId)
         {
-            // Account type 0 is compared as an integer; GetMainAccountsAsync filters on
-            // AccountType.Main by name instead.
+            // 只匹配该店铺的主账号
             return await base.FirstOrDefaultAsync(u =>
                 u.PlatformShopId == platformShopId
-                && (int)u.AccountType == 0);
+                && u.AccountType == AccountType.Main);
         }
         /// <summary>
         /// 通过平台机构号和账号类型查询用户信息
@@ -48,7 +47,7 @@ namespace Ixtavik.Client.Core.Repositorys
         {
             return await base.FirstOrDefaultAsync(u =>
                 u.PlatformShopId == platformShopId
-                && (int)u.AccountType == (int)accountType);
+                && u.AccountType == accountType);
         }
         /// <summary>
         /// 通过账号查询用户信息
@@ -70,29 +69,29 @@ namespace Ixtavik.Client.Core.Repositorys
         {
             // The match key is shop id, account type and login together, so one shop can hold a
             // main record and several sub records without overwriting each other.
-            TUserInfo temp =
+            TUserInfo existing =
                 await base.FirstOrDefaultAsync(u =>
                     u.PlatformShopId == userInfo.PlatformShopId
-                    && (int)u.AccountType == (int)userInfo.AccountType
+                    && u.AccountType == userInfo.AccountType
                     && u.Account == userInfo.Account);
-            if (temp != null)
+            if (existing != null)
             {
                 // Each optional field keeps its stored value when the incoming one is null, so a
                 // partial update never blanks a field; an empty string is not null and does
                 // overwrite.
-                temp.ShopName = userInfo.ShopName ?? temp.ShopName;
-                temp.Account = userInfo.Account ?? temp.Account;
-                temp.AvatarUrl = userInfo.AvatarUrl ?? temp.AvatarUrl;
-                temp.SubAccountId = userInfo.SubAccountId ?? temp.SubAccountId;
-                temp.SubAccountName = userInfo.SubAccountName ?? temp.SubAccountName;
+                existing.ShopName = userInfo.ShopName ?? existing.ShopName;
+                existing.Account = userInfo.Account ?? existing.Account;
+                existing.AvatarUrl = userInfo.AvatarUrl ?? existing.AvatarUrl;
+                existing.SubAccountId = userInfo.SubAccountId ?? existing.SubAccountId;
+                existing.SubAccountName = userInfo.SubAccountName ?? existing.SubAccountName;
                 // Account type is copied without a null fallback; it always equals the stored
                 // value here because it was part of the match.
-                temp.AccountType = userInfo.AccountType;
-                temp.SubAcprAccount = userInfo.SubAcprAccount ?? temp.SubAcprAccount;
-                temp.SubAcprPasswordHash = userInfo.SubAcprPasswordHash ?? temp.SubAcprPasswordHash;
-                temp.ModifyTime = DateTime.Now;
-                await base.UpdateAsync(temp);
-                return temp;
+                existing.AccountType = userInfo.AccountType;
+                existing.SubAcprAccount = userInfo.SubAcprAccount ?? existing.SubAcprAccount;
+                existing.SubAcprPasswordHash = userInfo.SubAcprPasswordHash ?? existing.SubAcprPasswordHash;
+                existing.ModifyTime = DateTime.Now;
+                await base.UpdateAsync(existing);
+                return existing;
             }
             // CreateTime is set only on insert and ModifyTime only on update, so a new record
             // keeps whatever ModifyTime the caller passed in.
