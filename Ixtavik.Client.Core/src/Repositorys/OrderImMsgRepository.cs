@@ -15,7 +15,7 @@ namespace Ixtavik.Client.Core.Repositorys
     /// <summary>
     /// 订单IM消息数据存储库（SQLite）
     /// <br />提供订单IM消息的本地存储和查询功能
-    /// <br />继承自Agiso.SQLite.SQLiteRepository
+    /// <br />继承自Ixtavik.SQLite.SQLiteRepository
     /// </summary>
     public abstract class OrderImMsgRepository<TOrderImMsg, TShopDbContextLocator>
         : SQLiteRepository<TOrderImMsg>
